@@ -17,3 +17,33 @@ create table users(Username nvarchar(50) not null primary key, memo3 nvarchar(50
 GO
 insert into hrsetup(setupmemo,setupQty) values('Notice','')
 GO
+-- 报关单 (BillLogic)
+create table customs_bill_m(Bill_mid bigint not null primary key, Bill_type nvarchar(10), Bill_no varchar(30), status varchar(1),
+ Context_id bigint, Importer bigint, Exporter nvarchar(100), Customs_id nvarchar(50), Currency varchar(10), Exchange_rate varchar(20),
+ Customs_package varchar(50), ExType varchar(20), Traffic_Mode varchar(20), BC_Mode varchar(20), Weight decimal(18,3), NetWeight decimal(18,3),
+ Total_Price decimal(18,2), Quantity decimal(18,3), Create_date datetime, Bill_date datetime, lastup_date datetime, lastup_user nvarchar(50),
+ Payment_date datetime, Checking_date varchar(10), Finance_date datetime, Invoice_date datetime, emailFlag int, Bill_Auditing varchar(1))
+create table customs_bill_d(Bill_did bigint not null primary key, Bill_mid bigint, Context_id bigint, DT_id bigint, Quantity decimal(18,3),
+ Weight decimal(18,3), NetWeight decimal(18,3), Total_Price decimal(18,2), Measure_Unit nvarchar(20), Measure_Unit_Two nvarchar(20),
+ Customs_id nvarchar(50), RowNumber varchar(10), BCodeItemno varchar(20), FileNameNo varchar(50), Commodity_Name nvarchar(100),
+ Origin_Dest_country nvarchar(50), Currency varchar(10), status varchar(1))
+create table customs_context(context_id bigint not null primary key, context_name nvarchar(100))
+create table customs_member(Contacterid nvarchar(50) not null primary key, RealName nvarchar(50))
+create table customs_customer(Customer_mid bigint not null primary key, Customer_name nvarchar(100))
+-- 商品: AddDetail 从这里取行
+create table customs_DT(DT_id bigint not null primary key, Hgc_id bigint, Context_id bigint, PromotionLetter nvarchar(50),
+ MeasureUnit nvarchar(20), MeasureUnitTwo nvarchar(20), BCodeItemno varchar(20), RowNumber varchar(10), Currency varchar(10),
+ Quantity decimal(18,3), Commodity_Name nvarchar(100), Origin_Dest_country nvarchar(50), KgWeight decimal(18,3), NetWeight decimal(18,3),
+ Total_Price decimal(18,2), Specification nvarchar(100), Remark nvarchar(200))
+create table customs_Product(Hgc_id bigint not null primary key, Product_no varchar(20), Product_name nvarchar(100), BCodeno varchar(20),
+ Taxation varchar(20), VATAdditional varchar(20), Adjustment varchar(20), Import varchar(20), Exempt varchar(20), Duty_rate decimal(9,4), GST_rate decimal(9,4))
+create table customs_special(DT_id bigint not null primary key, Special_TariffNo varchar(20), SpecialOffer varchar(20))
+create table customs_bill_fee(fee_mid bigint not null primary key)
+create table customs_bill_fee_d(fee_mid bigint, feee int)
+create table customs_bill_Fin_m(fin_m_memo varchar(30), Bill_no varchar(30), Bill_type nvarchar(10), Total_Price decimal(18,2), Currency varchar(10), Create_date datetime)
+GO
+-- 由报关单生成财务单头
+create procedure Customs_CreateBillFin @Bill_mid bigint as
+insert into customs_bill_Fin_m(fin_m_memo,Bill_no,Bill_type,Total_Price,Currency,Create_date)
+select Bill_mid,Bill_no,Bill_type,Total_Price,Currency,getdate() from customs_bill_m where Bill_mid=@Bill_mid
+GO
