@@ -47,3 +47,34 @@ create procedure Customs_CreateBillFin @Bill_mid bigint as
 insert into customs_bill_Fin_m(fin_m_memo,Bill_no,Bill_type,Total_Price,Currency,Create_date)
 select Bill_mid,Bill_no,Bill_type,Total_Price,Currency,getdate() from customs_bill_m where Bill_mid=@Bill_mid
 GO
+-- 应收应付费用 (FeeLogic): 单头 Financial_mid 与 Fee_mid 同值; 明细 Fee_mid 为所属单头, Fee_did 为明细ID
+create table BBT_FeePayment(Financial_mid bigint not null primary key, Fee_mid bigint, Financial_no varchar(30), Type varchar(1), Pay_type varchar(1),
+ Pay_status varchar(1), Status varchar(1), Invalid varchar(1), Isunaudit varchar(1), source_type varchar(1), Customsid bigint, Customs_deta_rate decimal(18,4),
+ Createby nvarchar(50), Createdate datetime, Lastmodifydate datetime, COD_Postage decimal(18,2), COD_Commission decimal(18,2), COD_Fees decimal(18,2),
+ COD_Risk_Amt decimal(18,2), Toll decimal(18,2), Income decimal(18,2), Customs_Fee decimal(18,2), Entry_port nvarchar(50), Payvouche_no varchar(30),
+ fee_menu varchar(10), fee_code varchar(20), Fee_rate decimal(18,2), Exchange_rate decimal(18,4), orderid int)
+create table BBT_FeePayment_detail(Fee_did bigint not null primary key, Fee_mid bigint, Financial_mid bigint, fee_name nvarchar(50), fee_code varchar(20),
+ Fee_type varchar(10), Currency varchar(10), Exchange_rate decimal(18,4), Fee_rate decimal(18,2), Amount decimal(18,2), Total decimal(18,2),
+ Locked_Fee int, lock_flag varchar(1), Invalid varchar(1), fee_menu varchar(10), orderid int, state_flag varchar(1))
+create table BBT_ForeignBill(customsid bigint not null primary key, customs_no varchar(30), declaration_no varchar(30), Ori_no varchar(30), ratify_no varchar(30),
+ justice_no varchar(30), Sail_date datetime, Entry_date datetime, Broker_id bigint, Owner_id bigint, BE_Code varchar(20), Pack_no int, Weight decimal(18,3),
+ cabin_class varchar(20), Packlist_flag varchar(1), Decltype varchar(10), TaxType varchar(10), TaxType2 varchar(10), TaxType3 varchar(10), tax_rate decimal(9,4),
+ tax decimal(18,2), Entry_port nvarchar(50), Entry_port2 nvarchar(50), Customs_deta_rate decimal(18,4), S_Full_Name nvarchar(100),
+ Fee_mid bigint, Type varchar(1), Status varchar(1), Invalid varchar(1), Createby nvarchar(50), Createdate datetime, Lastmodifydate datetime)
+create table BBT_Customer(PSTemplate_ID bigint not null primary key, S_Tax_No varchar(30), S_Full_Name nvarchar(100), Invalid varchar(1))
+create table BBT_Booker(Booker_mid bigint not null primary key, id_number varchar(30), comp_id bigint, ship_name nvarchar(100))
+create table BBT_Broker(Broker_mid bigint not null primary key, Company_Name nvarchar(100))
+create table broker(broker_mid bigint not null primary key, company_name nvarchar(100))
+create table BBT_Variable(gname varchar(50) not null primary key, gvalue nvarchar(100), Invalid varchar(1))
+create table feemap(fee_code varchar(20) not null primary key, Fee_type varchar(20))
+create table BBT_Dispatch_note(Dispatch_note_no varchar(30) not null primary key, vehicle_no varchar(20), main_driver_name nvarchar(50), Forward_Flag varchar(1), Forward_no varchar(30))
+create table BBT_AssociatePlace(Asc_Place_mid bigint, Turn_Car_code varchar(20), Turn_Car_name nvarchar(50), turn_Driver_name nvarchar(50), Place_type varchar(1), Associaton_mid varchar(30))
+-- 费用代码: 登录时读入 Var.Feetable
+create table BBT_FeeCode(code varchar(20) not null, Fee_type varchar(1) not null, fee_name nvarchar(50), currency varchar(10), amount decimal(18,2), primary key(code, Fee_type))
+GO
+insert into BBT_Variable(gname,gvalue,Invalid) values('_cscompany',N'本公司','N')
+insert into BBT_FeeCode(code,Fee_type,fee_name,currency,amount) values
+('F01','Y',N'报关费','CNY',150),('F01','N',N'报关费','CNY',120),('F02','Y',N'商检费','CNY',80),('F02','N',N'商检费','CNY',60),
+('C01','Y',N'关税','CNY',0),('C01','N',N'关税','CNY',0)
+insert into feemap(fee_code,Fee_type) values('C01','Custom')
+GO

@@ -21,6 +21,7 @@ class Program
         }
         Var.Username = "admin";
         Var.Userid = "1";
+        Var.Feetable = op.ReturnDataTable("select * from BBT_FeeCode");
 
         CsLogic cs = new CsLogic();
         DataSet ds = cs.InsertRow("CS");

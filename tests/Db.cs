@@ -18,6 +18,7 @@ namespace customs.Tests
             Var.Username = "tester";
             Var.Userid = "1";
             Var.Csid = 1;
+            Var.Feetable = new CallService().ReturnDataTable("select * from BBT_FeeCode");
         }
     }
 }

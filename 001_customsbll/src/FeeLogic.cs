@@ -36,6 +36,7 @@ namespace customs_bll
             DataRow dr = vt2.Tables[0].NewRow();
             vt_id = Op.GetTableId("BBT_FeePayment");
             dr["Financial_mid"] = vt_id;
+            dr["Fee_mid"] = vt_id;
             dr["Type"] = arg_type;
             dr["Invalid"] = "N";
             dr["Createby"] = GlobaVariable.Var.Username;
@@ -70,7 +71,7 @@ namespace customs_bll
                                 bf.Status, bf.Pay_status, bf.Lastmodifydate,bc.S_Tax_No as OwnerCode,bc.S_Full_Name as OwnerName
                                 from BBT_ForeignBill bb 
                                 inner join BBT_FeePayment bf on bb.customsid=bf.customsid  and bb.customsid= " + arg_customid.ToString());
-            sb.Append( " left join BBT_Customer bc on bb.owner_id=bc.PSTemplate_ID and bc.Invalid ='N'   where  bb.status ='N' and bf.invalid <>'*' and bf.customsid= " + arg_customid.ToString() + "  order by bf.type,ba.company_name");
+            sb.Append( " left join broker ba on bb.Broker_id=ba.broker_mid left join BBT_Customer bc on bb.owner_id=bc.PSTemplate_ID and bc.Invalid ='N'   where  bb.status ='N' and bf.invalid <>'*' and bf.customsid= " + arg_customid.ToString() + "  order by bf.type,ba.company_name");
             DataSet vt = Op.ReturnDataSet(sb.ToString());
             return vt;
         }
@@ -88,7 +89,8 @@ namespace customs_bll
                     vt_NewRow = arg_table.NewRow();
                     vt_NewRow["Financial_mid"] = arg_financial_mid;
                     vt_NewRow["fee_name"] = dr1["fee_name"];
-                    vt_NewRow["Fee_mid"] = Op.GetTableId("BBT_FeePayment_detail");
+                    vt_NewRow["Fee_mid"] = arg_financial_mid;
+                    vt_NewRow["Fee_did"] = Op.GetTableId("BBT_FeePayment_detail");
                     vt_NewRow["Currency"] = dr1["Currency"];
                     vt_NewRow["Exchange_rate"] = dr1["Exchange_rate"];
                     vt_NewRow["Fee_rate"] = dr1["Fee_rate"];
@@ -117,7 +119,8 @@ namespace customs_bll
                     vt_NewRow = arg_table.NewRow();
                     vt_NewRow["Financial_mid"] = arg_financial_mid;
                     vt_NewRow["fee_name"] = dr1["fee_name"];
-                    vt_NewRow["Fee_mid"] = Op.GetTableId("BBT_FeePayment_detail");
+                    vt_NewRow["Fee_mid"] = arg_financial_mid;
+                    vt_NewRow["Fee_did"] = Op.GetTableId("BBT_FeePayment_detail");
                     vt_NewRow["Currency"] = dr1["Currency"];
                     vt_NewRow["Amount"] = dr1["Amount"];
                     vt_NewRow["Total"] = dr1["Total"];
@@ -159,22 +162,22 @@ namespace customs_bll
         {
             int vt = 0;
             string vt1 = "";
-            string vt2 = (arg_set.Tables[0].Rows[0]["fincial_no"] != DBNull.Value)
-                             ? arg_set.Tables[0].Rows[0]["fincial_no"].ToString()
+            string vt2 = (arg_set.Tables[0].Rows[0]["Financial_no"] != DBNull.Value)
+                             ? arg_set.Tables[0].Rows[0]["Financial_no"].ToString()
                              : "";
             if (vt2 == "")
             {
                 if (arg_type == "Y")
                 {
-                    arg_set.Tables[0].Rows[0]["fincial_no"] = Op.GetBillNo("SYS_SR_BILL_NO");
+                    arg_set.Tables[0].Rows[0]["Financial_no"] = Op.GetBillNo("SYS_SR_BILL_NO");
                 }
                 else
                 {
-                    arg_set.Tables[0].Rows[0]["fincial_no"] = Op.GetBillNo("SYS_PF_BILL_NO");
+                    arg_set.Tables[0].Rows[0]["Financial_no"] = Op.GetBillNo("SYS_PF_BILL_NO");
                 }
             }
             vt1 = Op.SaveSql(arg_set.Tables[0], "BBT_FeePayment", "Financial_mid");
-            vt1 += Op.SaveSql(arg_set.Tables[1], "BBT_FeePayment_detail", "fee_mid");
+            vt1 += Op.SaveSql(arg_set.Tables[1], "BBT_FeePayment_detail", "Fee_did");
 
             if (vt1.Length > 0)
             {
@@ -229,14 +232,14 @@ namespace customs_bll
             //頭文件
             vt2.Append(@" select a.customs_no, a.declaration_no, a.pack_no, a.justice_no, a.weight,a.tax_rate, a.tax,
                 a.Entry_port,a.Entry_port2, a.customs_deta_rate,a.sail_date, a.ratify_no,bb.id_number,comp_id, bb.ship_name,b.Company_Name as owner_name, a.* ,
-                '' Source_type,'N' Pay_type,0 fee_cost,0 fee_rate,0 amount ");
+                '' Source_type,'N' Pay_type,0 fee_cost,0 fee_rate,0 amount,'' Financial_no,0 Financial_mid ");
             vt2.Append(@" from bbt_foreignbill a left join BBT_Booker bb on a.Owner_id=Booker_mid left join BBT_Broker b on a.Owner_id=b.Broker_mid 
                 where a.customsid=-1");
 
             DataSet vt3 = Op.ReturnDataSet(vt2.ToString());
             DataRow vt4 = vt3.Tables[0].NewRow();
             vt4["Customsid"] = arg_customid;
-            vt4["Fee_mid"] = Op.GetTableId("BBT_FeePayment");
+            vt4["Financial_mid"] = vt4["Fee_mid"] = Op.GetTableId("BBT_FeePayment");
             vt4["Type"] = arg_feetype;
             vt4["Invalid"] = "N";
             vt4["Createby"] = GlobaVariable.Var.Username;
@@ -274,7 +277,7 @@ namespace customs_bll
 
 
             vt1.Append(Op.SaveSql(arg_set.Tables[0], "BBT_FeePayment", "Financial_mid"));
-            vt1.Append(Op.SaveSql(arg_set.Tables[1], "BBT_FeePayment_detail", "fee_mid"));
+            vt1.Append(Op.SaveSql(arg_set.Tables[1], "BBT_FeePayment_detail", "Fee_did"));
 
 
             if (vt1.Length > 0)
@@ -308,11 +311,11 @@ namespace customs_bll
             DataTable vt_Ds;
             DataTable vt_Dt;
             vt1 = " select * from BBT_FeePayment where  invalid<>'*' and customsid=" + arg_customid.ToString() +
-                  " and type='" + SqlText(arg_feetype) + "'" + SqlText(GlobaVariable.Var.Username) + "'";
+                  " and type='" + SqlText(arg_feetype) + "' and Createby='" + SqlText(GlobaVariable.Var.Username) + "'";
             vt2 = " select b.* from BBT_FeePayment a " +
                 "join BBT_FeePayment_detail b on a.fee_mid=b.fee_mid where a.invalid<>'*' and b.invalid<>'*' " +
                 "and a.customsid=" + arg_customid.ToString() + " and a.type='" + SqlText(arg_feetype) +
-                "' and b.Total<>0" + SqlText(GlobaVariable.Var.Username) + "'";
+                "' and b.Total<>0 and a.Createby='" + SqlText(GlobaVariable.Var.Username) + "'";
             vt3 = new DataSet();
             vt_Ds = Op.ReturnDataTable(vt1).Copy();
             vt_Dt = Op.ReturnDataTable(vt2).Copy();
@@ -340,7 +343,8 @@ namespace customs_bll
             foreach (DataRow dr1 in vt1.Rows)
             {
                 vt_Dr = arg_fee.NewRow();
-                vt_Dr["Fee_mid"] = Op.GetTableId("BBT_FeePayment_Detail");
+                vt_Dr["Fee_did"] = Op.GetTableId("BBT_FeePayment_Detail");
+                vt_Dr["Fee_mid"] = arg_fee_mid;
                 vt_Dr["Financial_mid"] = arg_fee_mid;
                 vt_Dr["fee_name"] = dr1["fee_name"];
                 vt_Dr["fee_code"] = dr1["fee_code"];
@@ -387,7 +391,7 @@ namespace customs_bll
         public DataTable GetPayFeeName(long arg_customsid)
         {
             DataTable vt = Op.ReturnDataTable(@"select fee_menu,fee_type,fee_name,fee_rate,fee_code,amount,exchange_rate,
-                        lock_flag from bbt_feepayment_detail where invalid <>'*' and fee_menu in ('n','y') and fee_mid "
+                        lock_flag from bbt_feepayment_detail where invalid <>'*' and fee_menu in ('n','y') and fee_mid="
                                               + arg_customsid.ToString() + "order by orderid");
             return vt;
         }
@@ -407,7 +411,8 @@ namespace customs_bll
                     if (vt.Length == 0)
                     {
                         vt_Dr = arg_fee.NewRow();
-                        vt_Dr["Fee_mid"] = Op.GetTableId("BBT_FeePayment_Detail");
+                        vt_Dr["Fee_did"] = Op.GetTableId("BBT_FeePayment_Detail");
+                        vt_Dr["Fee_mid"] = arg_fee_mid;
                         vt_Dr["Financial_mid"] = arg_fee_mid;
                         vt_Dr["fee_code"] = vt_FeeName;
                         vt_Dr["Exchange_rate"] = 1;
