@@ -78,3 +78,18 @@ insert into BBT_FeeCode(code,Fee_type,fee_name,currency,amount) values
 ('C01','Y',N'关税','CNY',0),('C01','N',N'关税','CNY',0)
 insert into feemap(fee_code,Fee_type) values('C01','Custom')
 GO
+-- 人事 (OparateEmp*)
+create schema RoutineAid
+GO
+create table RoutineAid.SYCUserInfo(TableId bigint not null primary key, UserId bigint, UserName nvarchar(50), PassWord varchar(50), EmpNo varchar(20),
+ EmpName nvarchar(50), Sex nvarchar(2), DepID bigint, PosID bigint, title nvarchar(20), Status varchar(1), LogOn nvarchar(10), Remark nvarchar(200),
+ Adder nvarchar(50), RDate datetime, BirthDay datetime, ContractDateTo datetime, CostReferTo nvarchar(50))
+create table RoutineAid.SYCDepart(DepID bigint not null primary key, DepName nvarchar(50))
+create table RoutineAid.SYCPosition(PosID bigint not null primary key, PosName nvarchar(50))
+create table RoutineAid.SYCEmpWork_M(TableId bigint not null primary key, UserId bigint, Remark nvarchar(200))
+create table Customs_jb_EmpCheckTable(TableID bigint not null primary key, dr int, IfEffect varchar(1), CheckDate datetime)
+create table Customs_jb_EmpMoveTable(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime)
+create table Customs_jb_EmpPayAdjTable(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime)
+create table Customs_jb_EmpRandp(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime, Result nvarchar(50))
+create table Customs_jb_EmpTrainTable(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime)
+GO
