@@ -93,3 +93,20 @@ create table Customs_jb_EmpPayAdjTable(TableID bigint not null primary key, dr i
 create table Customs_jb_EmpRandp(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime, Result nvarchar(50))
 create table Customs_jb_EmpTrainTable(TableID bigint not null primary key, dr int, IfEffect varchar(1), Date datetime)
 GO
+-- 出口, 借用单 (OparateExport, BorrowLogic)
+create table wt_customs_export(exportid bigint not null primary key, storeid varchar(20), inputdate datetime, itemnumber decimal(18,3), csid decimal(18,0),
+ notes nvarchar(200), actioncode varchar(20), developalt varchar(1), standardsign varchar(20), mode varchar(20), classcode varchar(20),
+ classname1 nvarchar(50), inputer nvarchar(50), isnormal varchar(1))
+create table wt_customs_exportdetail(exportdetailid bigint not null primary key, exportid bigint, storeid varchar(20), itemuqantity decimal(18,3),
+ packagenumber decimal(18,3), netweight decimal(18,3), remark nvarchar(200), unit1 nvarchar(20), unit2 nvarchar(20), itemname nvarchar(100),
+ itemmodel nvarchar(100), isnormal varchar(1))
+create table wt_customs_borrow(borrowid bigint not null primary key, borrowno varchar(30), itemnumber bigint, quantity int, storeid varchar(20),
+ inputdate datetime, inputdatetime datetime, inputer nvarchar(50), proposer nvarchar(50), checkresult int, auditing varchar(1), auditer nvarchar(50),
+ auditdate datetime, auditdatetime datetime, notes nvarchar(200), state nvarchar(10), cancellationsign varchar(1), borrowstatus varchar(1))
+GO
+create view wv_customs_export_w as select * from wt_customs_export
+GO
+create view wv_customs_exportdetail_r as select * from wt_customs_exportdetail
+GO
+create view wv_customs_borrow as select * from wt_customs_borrow
+GO

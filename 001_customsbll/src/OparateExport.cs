@@ -113,7 +113,7 @@ namespace customs_bll
             string sql = "";
             int rtnint = 0;
             sql = Op.SaveSql(Arg_Set.Tables[0], "wt_customs_export", "exportid");
-            sql = sql + Op.SaveSql(Arg_Set.Tables[1], "wt_customs_exportdetail", "exportid");
+            sql = sql + Op.SaveSql(Arg_Set.Tables[1], "wt_customs_exportdetail", "exportdetailid");
             if (sql.Length > 0)
             {
                 try
