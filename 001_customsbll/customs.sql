@@ -110,3 +110,20 @@ create view wv_customs_exportdetail_r as select * from wt_customs_exportdetail
 GO
 create view wv_customs_borrow as select * from wt_customs_borrow
 GO
+-- 返修单 (ReturnBill), 预付款转账 (TurnMoneyLogic)
+create schema customs
+GO
+create table RoutineAid.customs_Return_M(Return_MID bigint not null primary key, TableID bigint, BillNo varchar(30), Status varchar(1), Inaudit varchar(1),
+ Auditor nvarchar(50), Adder nvarchar(50), RDate datetime, MDate datetime, CustomsBill float, No float, BeginTime varchar(20), EndTime varchar(20),
+ VenpackageDate varchar(20), InbondPackageNo varchar(30), Remark nvarchar(200), reservation2 nvarchar(50), sl_totalUpdate varchar(1))
+create table RoutineAid.customs_Return_D(Return_GID bigint not null primary key, Return_MID bigint, TableID bigint, opd_gNo bigint, Status varchar(1),
+ No float, Upper_Bound float, Qty float, Unit nvarchar(20), reservation1 nvarchar(50), Remark nvarchar(200))
+create table customs.co_Goods(g_Gnum bigint not null primary key, g_name nvarchar(100), g_cusno varchar(30), g_qty float)
+create table turnmoney(id bigint not null primary key, turnDoc varchar(30), objectstate varchar(1), Extra varchar(1), Auditing varchar(1), Creator nvarchar(50),
+ createdate datetime, modifydate datetime, SendNum float, DecBalance float, YunFei varchar(20), ShuanXianfY varchar(20), TarifF varchar(20), Vat varchar(20),
+ surtaX varchar(20), Consultfee varchar(20), Clearfee varchar(20))
+GO
+create view VIEW_PROUCEDUREHEAD as select d.TableID, g.g_name from RoutineAid.customs_Return_D d join customs.co_Goods g on d.opd_gNo=g.g_Gnum
+GO
+create view VIEW_BorrowDetail as select borrowid as BorrowID, auditing as Status from wt_customs_borrow
+GO

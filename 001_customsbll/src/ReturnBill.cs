@@ -36,6 +36,7 @@ namespace customs_bll
         {
             arg_table.Columns.Add("Return_GID", System.Type.GetType("System.Int64"));
             arg_table.Columns.Add("Return_MID", System.Type.GetType("System.Int64"));
+            arg_table.Columns.Add("TableID", System.Type.GetType("System.Int64"));
             arg_table.Columns.Add("opd_gNo", System.Type.GetType("System.Int64"));
             arg_table.Columns.Add("Status", System.Type.GetType("System.String"));
             arg_table.Columns.Add("No", System.Type.GetType("System.Double"));
@@ -167,6 +168,11 @@ namespace customs_bll
             if (billno == "")
             {
                 arg_set.Tables[0].Rows[0]["BillNo"] = Op.GetBillNo("DM");
+            }
+            //明细随表头的原始单(TableID)
+            foreach (DataRow dr in arg_set.Tables[1].Select("", "", DataViewRowState.Added))
+            {
+                dr["TableID"] = arg_set.Tables[0].Rows[0]["TableID"];
             }
             SqlStr = Op.SaveSql(arg_set.Tables[0], "customs_Return_M", "Return_MID");
             SqlStr += Op.SaveSql(arg_set.Tables[1], "customs_Return_D","Return_GID");
