@@ -40,9 +40,10 @@ namespace customs.Tests
             t.Columns.Add("id", typeof(long));
             t.Columns.Add("createdate");
             t.Columns.Add("Customer_name");
-            t.Rows.Add(7L, "GetDate()", "joined");
+            long id = new CallService().GetTableId("cs");
+            t.Rows.Add(id, "GetDate()", "joined");
             Assert.Equal(1, cs.PublicSaveData(t, "cs", "id"));
-            Assert.Equal(DateTime.Today, ((DateTime)cs.RetrieveRow(7).Tables[0].Rows[0]["createdate"]).Date);
+            Assert.Equal(DateTime.Today, ((DateTime)cs.RetrieveRow(id).Tables[0].Rows[0]["createdate"]).Date);
         }
 
         [Fact]
