@@ -33,14 +33,6 @@ namespace customs_bll
             return cmd;
         }
 
-        private void AddPara(DbCommand arg_cmd, string arg_name, object arg_value)
-        {
-            DbParameter p = arg_cmd.CreateParameter();
-            p.ParameterName = arg_name;
-            p.Value = arg_value ?? DBNull.Value;
-            arg_cmd.Parameters.Add(p);
-        }
-
         public DateTime GetServerDate()
         {
             return Convert.ToDateTime(ReturnValue("select getdate()"));
@@ -69,7 +61,10 @@ namespace customs_bll
             using (DbCommand cmd = NewCommand(arg_update))
             using (cmd.Connection)
             {
-                AddPara(cmd, "@name", arg_value);
+                DbParameter p = cmd.CreateParameter();
+                p.ParameterName = "@name";
+                p.Value = arg_value;
+                cmd.Parameters.Add(p);
                 cmd.Connection.Open();
                 cmd.Transaction = cmd.Connection.BeginTransaction();
                 if (cmd.ExecuteNonQuery() == 0)
