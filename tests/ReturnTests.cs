@@ -10,11 +10,10 @@ namespace customs.Tests
         private readonly ReturnBill bill = new ReturnBill();
         private readonly CallService op = new CallService();
 
-        private long NewBill(long document)
+        private long NewBill()
         {
             DataSet ds = bill.InsertRow();
             DataRow head = ds.Tables[0].Rows[0];
-            head["TableID"] = document;
             DataRow[] goods = op.ReturnDataTable("select 1 opd_gNo,'kg' Unit,'C1' g_cusno,'' Remark,1 No,10 upper_bound,5 g_qty union all select 2,'kg','C2','',2,4,3").Select();
             Assert.Equal(2, bill.AddDetail(ds.Tables[1], (long)head["Return_MID"], goods));
             Assert.Equal(2, bill.AddDetail(ds.Tables[1], (long)head["Return_MID"], goods));
@@ -29,13 +28,15 @@ namespace customs.Tests
             DataSet ds = bill.InsertRow();
             DataRow head = ds.Tables[0].Rows[0];
             Assert.Equal("0 tester 0 0", head["Status"] + " " + head["Adder"] + " " + head["Inaudit"] + " " + ds.Tables[1].Rows.Count);
-            long id = NewBill(77), newer = NewBill(77);
-            DataTable list = bill.RetrieveRowList(" and TableID=77");
+            long id = NewBill(), newer = NewBill();
+            DataTable list = bill.RetrieveRowList(" and Return_MID in (" + id + "," + newer + ")");
             Assert.Equal(new object[] { newer, id }, new[] { list.Rows[0]["Return_MID"], list.Rows[1]["Return_MID"] });
             Assert.StartsWith("DM", list.Rows[1]["BillNo"].ToString());
             DataSet open = bill.RetrieveRow(id);
             Assert.Equal(id, open.Tables[0].Rows[0]["Return_MID"]);
             Assert.Equal("钢管", open.Tables[1].Select("opd_gNo=1")[0]["g_name"]);
+            Assert.Equal(new object[] { id, id }, new[] { open.Tables[1].Rows[0]["Return_MID"], open.Tables[1].Rows[1]["Return_MID"] });
+            Assert.Equal(new object[] { newer, newer }, new[] { bill.RetrieveRow(newer).Tables[1].Rows[0]["Return_MID"], bill.RetrieveRow(newer).Tables[1].Rows[1]["Return_MID"] });
             bill.DelBill(id);
             Assert.Equal(0, bill.RetrieveRowList(" and Return_MID=" + id).Rows.Count);
             Assert.Equal("0", op.ReturnValue("select count(*) from customs_Return_D where Return_MID=" + id));
@@ -46,14 +47,14 @@ namespace customs.Tests
         {
             op.ExecuteSql("insert into customs.co_Goods values(2,N'阀门','C2',3)");
             int named = bill.Ifexist("阀门");
-            NewBill(88);
-            Assert.Equal(14.0, Convert.ToDouble(bill.Still_Amt(88).Rows[0]["TotalAmt"]));
-            op.ExecuteSql("update customs_Return_D set Status='1' where TableID=88 and opd_gNo=1");
-            Assert.Equal(4.0, Convert.ToDouble(bill.Still_Amt(88).Rows[0]["TotalAmt"]));
+            long id = NewBill(), other = NewBill();
+            Assert.Equal(14.0, Convert.ToDouble(bill.Still_Amt(id).Rows[0]["TotalAmt"]));
+            op.ExecuteSql("update customs_Return_D set Status='1' where Return_MID=" + id + " and opd_gNo=1");
+            Assert.Equal("4 14", Convert.ToDouble(bill.Still_Amt(id).Rows[0]["TotalAmt"]) + " " + Convert.ToDouble(bill.Still_Amt(other).Rows[0]["TotalAmt"]));
             Assert.Equal(0.0, Convert.ToDouble(bill.Still_Amt(999).Rows[0]["TotalAmt"]));
-            bill.SetAuditing("88", "1");
-            Assert.Equal("1", bill.isAuditing("88"));
-            Assert.Equal(named + 1, bill.Ifexist("阀门"));
+            bill.SetAuditing(id.ToString(), "1");
+            Assert.Equal("1 0", bill.isAuditing(id.ToString()) + " " + bill.isAuditing(other.ToString()));
+            Assert.Equal(named + 2, bill.Ifexist("阀门"));
             op.ExecuteSql("insert into wt_customs_borrow(borrowid,auditing) values(5,'1'),(6,'2')");
             Assert.Equal(1, bill.CanIfDeleRowList(5));
             Assert.Equal(0, bill.CanIfDeleRowList(6));

@@ -72,6 +72,7 @@ namespace customs_bll
             dr_NewRow_M["Remark"] = "New";
             dr_NewRow_M["No"] = 1;
             dr_NewRow_M["Return_MID"] = lastTableId;
+            dr_NewRow_M["TableID"] = lastTableId;
             dr_NewRow_M["Status"] = "0";
             dr_NewRow_M["Adder"] = GlobaVariable.Var.Username;
             dr_NewRow_M["RDate"] = dateTime;
@@ -169,7 +170,7 @@ namespace customs_bll
             {
                 arg_set.Tables[0].Rows[0]["BillNo"] = Op.GetBillNo("DM");
             }
-            //明细随表头的原始单(TableID)
+            //明细随表头ID(TableID)
             foreach (DataRow dr in arg_set.Tables[1].Select("", "", DataViewRowState.Added))
             {
                 dr["TableID"] = arg_set.Tables[0].Rows[0]["TableID"];
