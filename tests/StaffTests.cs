@@ -9,15 +9,14 @@ namespace customs.Tests
     {
         private readonly OparateEmp emp = new OparateEmp();
 
-        private long Employee(string name, DateTime? birthday, DateTime? contractTo)
+        private long Employee(string name, DateTime? birthday, DateTime? contractTo, int dep = 1)
         {
             DataSet ds = emp.InsertEmpRow();
             DataRow dr = ds.Tables[0].Rows[0];
             dr["UserName"] = name;
-            dr["UserId"] = dr["TableId"];
             dr["EmpName"] = name;
             dr["EmpNo"] = "E" + dr["TableId"];
-            dr["DepID"] = 1;
+            dr["DepID"] = dep;
             dr["PosID"] = 2;
             dr["BirthDay"] = (object)birthday ?? DBNull.Value;
             dr["ContractDateTo"] = (object)contractTo ?? DBNull.Value;
@@ -49,15 +48,21 @@ namespace customs.Tests
             DateTime today = DateTime.Today;
             long born = Employee("born today", new DateTime(2000, today.Month, today.Day), null);
             Employee("born yesterday", new DateTime(2000, today.AddDays(-1).Month, today.AddDays(-1).Day), null);
-            DataRow[] birthdays = emp.BirthdayRemind("").Select();
-            Assert.Equal(today.AddDays(10).Month == today.Month ? 1 : 0, birthdays.Length);
+            Employee("born today in 2", new DateTime(2000, today.Month, today.Day), null, 2);
+            int listed = today.AddDays(10).Month == today.Month ? 1 : 0;
+            Assert.Equal(2 * listed, emp.BirthdayRemind("").Rows.Count);
+            DataRow[] birthdays = emp.BirthdayRemind(" and a.DepID=1").Select();
+            Assert.Equal(listed, birthdays.Length);
             if (birthdays.Length > 0)
             {
                 Assert.Equal(born + " " + (today.Year - 2000), birthdays[0]["TableId"] + " " + birthdays[0]["age"]);
             }
             Employee("ends soon", null, today.AddDays(10));
             Employee("ended long ago", null, today.AddDays(-100));
-            DataTable contracts = emp.EmpContRemind("");
+            Employee("ends soon in 2", null, today.AddDays(5), 2);
+            Assert.Equal(2, emp.EmpContRemind("").Rows.Count);
+            Assert.Equal("ends soon in 2", emp.EmpContRemind(" and a.DepID=2").Rows[0]["EmpName"]);
+            DataTable contracts = emp.EmpContRemind(" and a.DepID=1");
             Assert.Equal("1 ends soon -10", contracts.Rows.Count + " " + contracts.Rows[0]["EmpName"] + " " + contracts.Rows[0]["contract"]);
         }
 
@@ -93,10 +98,12 @@ namespace customs.Tests
             OparateEmpWork work = new OparateEmpWork();
             DataTable t = work.RetrieveList(" and a.UserId=" + id);
             t.Rows.Add(new CallService().GetTableId("RoutineAid.SYCEmpWork_M"), id, "night shift");
-            Assert.Equal(1, work.SaveData(t));
+            t.Rows.Add(new CallService().GetTableId("RoutineAid.SYCEmpWork_M"), id, "late shift");
+            Assert.Equal(2, work.SaveData(t));
             Assert.Equal(DataRowState.Unchanged, t.Rows[0].RowState);
             t = work.RetrieveList(" and a.UserId=" + id);
             Assert.Equal("li E" + id + " night shift", t.Rows[0]["EmpName"] + " " + t.Rows[0]["EmpNo"] + " " + t.Rows[0]["Remark"]);
+            Assert.Equal("li E" + id + " late shift", t.Rows[1]["EmpName"] + " " + t.Rows[1]["EmpNo"] + " " + t.Rows[1]["Remark"]);
             t.Rows[0]["Remark"] = "day shift";
             Assert.Equal(1, work.SaveData(t));
             Assert.Equal("day shift", work.RetrieveList(" and a.UserId=" + id).Rows[0]["Remark"]);

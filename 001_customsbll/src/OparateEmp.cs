@@ -36,6 +36,7 @@ namespace customs_bll
             DataRow newRow = ret.Tables[0].NewRow();
             lastTableId = Op.GetTableId("RoutineAid.SYCUserInfo");
             newRow["TableId"] = lastTableId;
+            newRow["UserId"] = lastTableId;
             newRow["Status"] = "0";
             newRow["Remark"] = "";
             newRow["title"] = "职员";
@@ -77,7 +78,7 @@ namespace customs_bll
 ,BirthDay
 from RoutineAid.SYCUserInfo as a
 left join RoutineAid.SYCDepart as b on b.DepID = a.DepID
-where month(a.Birthday) = month(getdate()) and day(a.Birthday)>=day(getdate()) and day(a.Birthday)<= day(getdate()+10)";
+where month(a.Birthday) = month(getdate()) and day(a.Birthday)>=day(getdate()) and day(a.Birthday)<= day(getdate()+10)" + arg_where;
             return Op.ReturnDataTable(sql);
         }
         #endregion
@@ -92,7 +93,7 @@ where month(a.Birthday) = month(getdate()) and day(a.Birthday)>=day(getdate()) a
         {
             string sql = @"select a.TableId,a.EmpNo,a.EmpName,a.Sex,a.CostReferTo,b.DepName,a.ContractDateTo,convert(varchar(6),datediff(day,ContractDateTo,getdate())) as contract
 from RoutineAid.SYCUserInfo as a
-left join RoutineAid.SYCDepart as b on b.DepID = a.DepID where a.ContractDateTo is not null and datediff(day,ContractDateTo,getdate()) <40 ";
+left join RoutineAid.SYCDepart as b on b.DepID = a.DepID where a.ContractDateTo is not null and datediff(day,ContractDateTo,getdate()) <40 " + arg_where;
             return Op.ReturnDataTable(sql);
         }
         #endregion
