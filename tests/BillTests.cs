@@ -80,7 +80,9 @@ namespace customs.Tests
         {
             op.ExecuteSql("insert into customs_bill_fee values(5); insert into customs_bill_fee_d values(5,30),(5,12)");
             Assert.Equal(42, bill.CanIfDeleRowList(5));
+            Assert.Equal(0, bill.CanIfDeleRowList(6));
             bill.DeleFeeRowList(5);
+            Assert.Equal(0, bill.CanIfDeleRowList(5));
             Assert.Equal("0", op.ReturnValue("select count(*) from customs_bill_fee_d where fee_mid=5"));
             Assert.Equal("0", op.ReturnValue("select count(*) from customs_bill_fee"));
         }

@@ -349,7 +349,7 @@ namespace customs_bll
 
     DataTable sql_data;
 
-    string ssql="SELECT sum(feee) FROM customs_bill_fee_d WHERE fee_mid="+arg_fee_mid.ToString()+";";
+    string ssql="SELECT isnull(sum(feee),0) FROM customs_bill_fee_d WHERE fee_mid="+arg_fee_mid.ToString()+";";
 
      sql_data=Op.ReturnDataTable(ssql);
 
