@@ -39,7 +39,7 @@ create table customs_Product(Hgc_id bigint not null primary key, Product_no varc
  Taxation varchar(20), VATAdditional varchar(20), Adjustment varchar(20), Import varchar(20), Exempt varchar(20), Duty_rate decimal(9,4), GST_rate decimal(9,4))
 create table customs_special(DT_id bigint not null primary key, Special_TariffNo varchar(20), SpecialOffer varchar(20))
 create table customs_bill_fee(fee_mid bigint not null primary key)
-create table customs_bill_fee_d(fee_mid bigint, feee int)
+create table customs_bill_fee_d(fee_mid bigint, feee decimal(18,2))
 create table customs_bill_Fin_m(fin_m_memo varchar(30), Bill_no varchar(30), Bill_type nvarchar(10), Total_Price decimal(18,2), Currency varchar(10), Create_date datetime)
 GO
 -- 由报关单生成财务单头

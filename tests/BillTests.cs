@@ -78,8 +78,8 @@ namespace customs.Tests
         [Fact]
         public void BillFeesAreSummedAndDeleted()
         {
-            op.ExecuteSql("insert into customs_bill_fee values(5); insert into customs_bill_fee_d values(5,30),(5,12)");
-            Assert.Equal(42, bill.CanIfDeleRowList(5));
+            op.ExecuteSql("insert into customs_bill_fee values(5); insert into customs_bill_fee_d values(5,30),(5,12.5)");
+            Assert.Equal(43, bill.CanIfDeleRowList(5));
             Assert.Equal(0, bill.CanIfDeleRowList(6));
             bill.DeleFeeRowList(5);
             Assert.Equal(0, bill.CanIfDeleRowList(5));

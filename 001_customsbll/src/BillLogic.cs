@@ -353,7 +353,7 @@ namespace customs_bll
 
      sql_data=Op.ReturnDataTable(ssql);
 
-     return int.Parse(sql_data.Rows[0][0].ToString());
+     return (int)Math.Ceiling(decimal.Parse(sql_data.Rows[0][0].ToString()));
 
    }
 
