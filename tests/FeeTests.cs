@@ -104,15 +104,17 @@ namespace customs.Tests
             Assert.Equal(",", fee.GetFeeCode("ZZ", "Y"));
             Assert.Equal(150, fee.GetFeeAmt("F01", "Y"));
             Assert.Equal(0, fee.GetFeeAmt("ZZ", "Y"));
-            op.ExecuteSql("insert into BBT_FeePayment(Financial_mid,Fee_mid,Customsid,Invalid,fee_menu,fee_code,orderid) values(901,901,6,'N','N','F02',1),(902,902,6,'N','y','ZZ',2);" +
+            op.ExecuteSql("insert into BBT_FeePayment(Financial_mid,Fee_mid,Customsid,Invalid,fee_menu,fee_code,orderid) values(901,901,6,'N','N','F02',1),(902,902,6,'N','y','ZZ',2),(903,903,6,'N','n','N9',3);" +
                 "insert into BBT_FeePayment_detail(Fee_did,Fee_mid,fee_name,fee_code,Fee_type,Locked_Fee,Invalid,fee_menu,orderid) values(801,900,N'关税','C01','fee',0,'N','y',1),(802,900,N'代理费','F01','fee',0,'N','n',2)");
+            Var.Feetable.Rows.Add("N9", "N", "payable only", "CNY", 50);
             DataTable pay = fee.GetCustomPayFee(6);
-            Assert.Equal("F02 80 | 0", pay.Rows[0]["Fee_code"] + " " + pay.Rows[0]["Fee_rate"] + " |" + pay.Rows[1]["Fee_code"] + " " + pay.Rows[1]["Fee_rate"]);
+            Assert.Equal("F02 80 | 0 | 0", pay.Rows[0]["Fee_code"] + " " + pay.Rows[0]["Fee_rate"] + " |" + pay.Rows[1]["Fee_code"] + " " + pay.Rows[1]["Fee_rate"] + " |" + pay.Rows[2]["Fee_code"] + " " + pay.Rows[2]["Fee_rate"]);
             Assert.Equal(new object[] { "关税", "代理费" }, new[] { fee.GetPayFeeName(900).Rows[0]["fee_name"], fee.GetPayFeeName(900).Rows[1]["fee_name"] });
             DataTable lines = fee.FeeRetrieveRow(901, "fee").Tables["detail"];
             fee.SetRetrieveFee(lines, pay.Select(), 901);
             fee.SetRetrieveFee(lines, pay.Select(), 901);
             Assert.Equal("1 商检费 CNY 80", lines.Rows.Count + " " + lines.Rows[0]["fee_name"] + " " + lines.Rows[0]["currency"] + " " + lines.Rows[0]["amount"]);
+            op.ExecuteSql("insert into BBT_FeePayment_detail(Fee_did,Fee_mid,fee_name,fee_code,Fee_type,Locked_Fee,Invalid) values(803,901,N'关税','C01','fee',0,'N')");
             fee.GetCsFee(lines, "fee", "'X'", 901);
             Assert.Equal("Y", lines.Rows[0]["Invalid"]);
             Assert.Equal("C01 901", lines.Rows[1]["fee_code"] + " " + lines.Rows[1]["Fee_mid"]);

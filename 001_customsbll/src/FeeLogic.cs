@@ -83,7 +83,7 @@ namespace customs_bll
             DataRow vt_NewRow = null;
             foreach (DataRow dr1 in arg_row)
             {
-                dr = arg_table.Select("fee_name='" + dr1["fee_name"].ToString() + "' and Fee_type='" + dr1["Fee_type"].ToString() + "'");
+                dr = arg_table.Select("fee_name='" + dr1["fee_name"].ToString().Replace("'", "''") + "' and Fee_type='" + dr1["Fee_type"].ToString().Replace("'", "''") + "'");
                 if (dr.Length == 0)
                 {
                     vt_NewRow = arg_table.NewRow();
@@ -113,7 +113,7 @@ namespace customs_bll
             DataRow vt_NewRow = null;
             foreach (DataRow dr1 in arg_row)
             {
-                dr = arg_table.Select("fee_name='" + dr1["fee_name"].ToString() + "' and Fee_type='" + dr1["Fee_type"].ToString() + "'");
+                dr = arg_table.Select("fee_name='" + dr1["fee_name"].ToString().Replace("'", "''") + "' and Fee_type='" + dr1["Fee_type"].ToString().Replace("'", "''") + "'");
                 if (dr.Length == 0)
                 {
                     vt_NewRow = arg_table.NewRow();
@@ -332,8 +332,8 @@ namespace customs_bll
         {
             DataRow vt_Dr = null;
             string vt = @" select * from BBT_FeePayment_Detail where fee_type='{0}' and locked_fee<>1 and not 
-                fee_code in  ({1})and fee_code in(select fee_code from feemap where Fee_type='Custom')";
-            vt = string.Format(vt, SqlText(arg_feetype), csfeetype);
+                fee_code in  ({1})and fee_code in(select fee_code from feemap where Fee_type='Custom') and fee_mid={2}";
+            vt = string.Format(vt, SqlText(arg_feetype), csfeetype, arg_fee_mid);
             DataTable vt1 = Op.ReturnDataTable(vt);
             foreach (DataRow dr in arg_fee.Rows)
             {
@@ -364,13 +364,13 @@ namespace customs_bll
         public DataTable GetCustomPayFee(long arg_customsid)
         {
             DataTable vt = Op.ReturnDataTable(" select * from bbt_feepayment where invalid <>'*' and fee_menu in('n','y') and customsid="
-                                              + arg_customsid.ToString() + "order by orderid");
+                                              + arg_customsid.ToString() + " order by orderid");
             string vt_Feename;
             DataRow[] vt_Dr;
             foreach (DataRow dr in vt.Rows)
             {
                 vt_Feename = dr["fee_code"].ToString();
-                vt_Dr = GlobaVariable.Var.Feetable.Select("code='" + vt_Feename + "' and Fee_type='N'");
+                vt_Dr = GlobaVariable.Var.Feetable.Select("code='" + vt_Feename.Replace("'", "''") + "' and Fee_type='Y'");
                 if (vt_Dr.Length > 0)
                 {
                     dr["Fee_code"] = dr["fee_code"];
@@ -392,7 +392,7 @@ namespace customs_bll
         {
             DataTable vt = Op.ReturnDataTable(@"select fee_menu,fee_type,fee_name,fee_rate,fee_code,amount,exchange_rate,
                         lock_flag from bbt_feepayment_detail where invalid <>'*' and fee_menu in ('n','y') and fee_mid="
-                                              + arg_customsid.ToString() + "order by orderid");
+                                              + arg_customsid.ToString() + " order by orderid");
             return vt;
         }
 
