@@ -44,10 +44,11 @@ namespace customs.Tests
         [Fact]
         public void DefaultExportOfAMode()
         {
-            long first = NewExport(1, "B"), second = NewExport(1, "B");
+            long first = NewExport(1, "B"), second = NewExport(1, "B"), other = NewExport(2, "C");
+            export.Setdef("C", 2, other);
             export.Setdef("B", 1, second);
-            Assert.Equal(second.ToString(), op.ReturnValue("select exportid from wt_customs_export where developalt='1'"));
-            Assert.Equal("1", op.ReturnValue("select count(*) from wt_customs_export where developalt='1'"));
+            Assert.Equal(second.ToString(), op.ReturnValue("select exportid from wt_customs_export where developalt='1' and mode='B'"));
+            Assert.Equal("2", op.ReturnValue("select count(*) from wt_customs_export where developalt='1'"));
             export.ClearDef("B", 1);
             Assert.Equal("0", op.ReturnValue("select developalt from wt_customs_export where exportid=" + second));
         }

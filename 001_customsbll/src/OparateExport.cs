@@ -104,7 +104,7 @@ namespace customs_bll
         {
             int rtn;
             string sql = "update wt_customs_export set developalt = '1' where csid  = " + arg_csid.ToString() + " and mode = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
-            sql = sql + " update wt_customs_export set developalt = '0' where exportid <> " + arg_Exportid.ToString();
+            sql = sql + " update wt_customs_export set developalt = '0' where exportid <> " + arg_Exportid.ToString() + " and csid  = " + arg_csid.ToString() + " and mode = '" + (arg_storetype ?? "").Replace("'", "''") + "'";
             rtn = Op.ExcStr(sql);
             return rtn;
         }
