@@ -59,6 +59,7 @@ namespace customs.Tests
             }
             Employee("ends soon", null, today.AddDays(10));
             Employee("ended long ago", null, today.AddDays(-100));
+            Employee("ends next year", null, today.AddDays(365));
             Employee("ends soon in 2", null, today.AddDays(5), 2);
             Assert.Equal(2, emp.EmpContRemind("").Rows.Count);
             Assert.Equal("ends soon in 2", emp.EmpContRemind(" and a.DepID=2").Rows[0]["EmpName"]);

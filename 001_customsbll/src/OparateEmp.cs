@@ -93,7 +93,7 @@ where month(a.Birthday) = month(getdate()) and day(a.Birthday)>=day(getdate()) a
         {
             string sql = @"select a.TableId,a.EmpNo,a.EmpName,a.Sex,a.CostReferTo,b.DepName,a.ContractDateTo,convert(varchar(6),datediff(day,ContractDateTo,getdate())) as contract
 from RoutineAid.SYCUserInfo as a
-left join RoutineAid.SYCDepart as b on b.DepID = a.DepID where a.ContractDateTo is not null and datediff(day,ContractDateTo,getdate()) <40 " + arg_where;
+left join RoutineAid.SYCDepart as b on b.DepID = a.DepID where a.ContractDateTo is not null and abs(datediff(day,ContractDateTo,getdate())) <40 " + arg_where;
             return Op.ReturnDataTable(sql);
         }
         #endregion
