@@ -29,10 +29,10 @@ namespace customs_bll
         {
             long vt_id;
             string vt_Servdate = Op.GetServerDate().ToString("yyyy/MM/dd");
-            StringBuilder aa = new StringBuilder();
-            aa.Append(" select * from BBT_FeePayment where Invalid='N' ");
-            aa.Append(" and Financial_no='-1' ");
-            DataSet vt2 = Op.ReturnDataSet(aa.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(" select * from BBT_FeePayment where Invalid='N' ");
+            sb.Append(" and Financial_no='-1' ");
+            DataSet vt2 = Op.ReturnDataSet(sb.ToString());
             DataRow dr = vt2.Tables[0].NewRow();
             vt_id = Op.GetTableId("BBT_FeePayment");
             dr["Financial_mid"] = vt_id;
@@ -295,8 +295,7 @@ namespace customs_bll
             StringBuilder vt1 = new StringBuilder();
             vt1.Append(@" select * from BBT_FeePayment where customsid=" +
                 arg_customid.ToString() + " and type='" + SqlText(arg_feetype) + "' and invalid<>'*'");
-            StringBuilder vt2 = vt1;
-            vt2.Append(@" select * from BBT_FeePayment_detail where invalid<>'*' and fee_mid 
+            vt1.Append(@" select * from BBT_FeePayment_detail where invalid<>'*' and fee_mid 
                 in (select fee_mid from BBT_FeePayment where customsid=" +
                 arg_customid.ToString() + " and type='" + SqlText(arg_feetype) + "' and invalid<>'*')");
 
@@ -365,17 +364,17 @@ namespace customs_bll
         {
             DataTable vt = Op.ReturnDataTable(" select * from bbt_feepayment where invalid <>'*' and fee_menu in('n','y') and customsid="
                                               + arg_customsid.ToString() + " order by orderid");
-            string vt_Feename;
+            string vt_FeeCode;
             DataRow[] vt_Dr;
             foreach (DataRow dr in vt.Rows)
             {
-                vt_Feename = dr["fee_code"].ToString();
-                vt_Dr = GlobaVariable.Var.Feetable.Select("code='" + vt_Feename.Replace("'", "''") + "' and Fee_type='Y'");
+                vt_FeeCode = dr["fee_code"].ToString();
+                vt_Dr = GlobaVariable.Var.Feetable.Select("code='" + vt_FeeCode.Replace("'", "''") + "' and Fee_type='Y'");
                 if (vt_Dr.Length > 0)
                 {
                     dr["Fee_code"] = dr["fee_code"];
                     dr["Exchange_rate"] = 1;
-                    dr["Fee_rate"] = GetFeeAmt(vt_Feename, "Y");
+                    dr["Fee_rate"] = GetFeeAmt(vt_FeeCode, "Y");
                 }
                 else
                 {
@@ -388,11 +387,11 @@ namespace customs_bll
         }
 
         //Get費用名稱
-        public DataTable GetPayFeeName(long arg_customsid)
+        public DataTable GetPayFeeName(long arg_fee_mid)
         {
             DataTable vt = Op.ReturnDataTable(@"select fee_menu,fee_type,fee_name,fee_rate,fee_code,amount,exchange_rate,
                         lock_flag from bbt_feepayment_detail where invalid <>'*' and fee_menu in ('n','y') and fee_mid="
-                                              + arg_customsid.ToString() + " order by orderid");
+                                              + arg_fee_mid.ToString() + " order by orderid");
             return vt;
         }
 
@@ -400,28 +399,28 @@ namespace customs_bll
         public void SetRetrieveFee(DataTable arg_fee, DataRow[] arg_selectrow, long arg_fee_mid)
         {
             DataRow vt_Dr = null;
-            string vt_FeeName;
+            string vt_FeeCode;
             DataRow[] vt;
             foreach (DataRow dr in arg_selectrow)
             {
-                vt_FeeName = dr["fee_code"].ToString();
-                if (vt_FeeName != "")
+                vt_FeeCode = dr["fee_code"].ToString();
+                if (vt_FeeCode != "")
                 {
-                    vt = arg_fee.Select("fee_code='" + vt_FeeName.Replace("'", "''") + "'");
+                    vt = arg_fee.Select("fee_code='" + vt_FeeCode.Replace("'", "''") + "'");
                     if (vt.Length == 0)
                     {
                         vt_Dr = arg_fee.NewRow();
                         vt_Dr["Fee_did"] = Op.GetTableId("BBT_FeePayment_Detail");
                         vt_Dr["Fee_mid"] = arg_fee_mid;
                         vt_Dr["Financial_mid"] = arg_fee_mid;
-                        vt_Dr["fee_code"] = vt_FeeName;
+                        vt_Dr["fee_code"] = vt_FeeCode;
                         vt_Dr["Exchange_rate"] = 1;
                         vt_Dr["invalid"] = "N";
                         vt_Dr["fee_type"] = "fee";
                         vt_Dr["fee_name"] = "請選擇";
-                        string[] vt_FeeRate = GetFeeCode(vt_FeeName, "Y").Split(',');
-                        vt_Dr["fee_name"] = vt_FeeRate[0];
-                        vt_Dr["currency"] = vt_FeeRate[1];
+                        string[] vt_NameCurrency = GetFeeCode(vt_FeeCode, "Y").Split(',');
+                        vt_Dr["fee_name"] = vt_NameCurrency[0];
+                        vt_Dr["currency"] = vt_NameCurrency[1];
                         vt_Dr["amount"] = dr["fee_rate"];
                         vt_Dr["total"] = dr["fee_rate"];
                         arg_fee.Rows.Add(vt_Dr);
@@ -431,9 +430,9 @@ namespace customs_bll
         }
 
         //取得代號
-        public string GetFeeCode(string arg_feename, string feetype)
+        public string GetFeeCode(string arg_feecode, string feetype)
         {
-            string vt = arg_feename.Replace("'", "''");
+            string vt = arg_feecode.Replace("'", "''");
             DataTable vt1 = GlobaVariable.Var.Feetable;
             DataRow[] vt2 = vt1.Select("code='" + vt + "' and Fee_type='" + feetype + "'");
             if (vt2.Length == 0)
@@ -446,9 +445,9 @@ namespace customs_bll
         }
 
         //取得預設金額
-        public double GetFeeAmt(string arg_feename, string feetype)
+        public double GetFeeAmt(string arg_feecode, string feetype)
         {
-            string vt = arg_feename.Replace("'", "''");
+            string vt = arg_feecode.Replace("'", "''");
             double vt_Amt = 0;
 
             try
