@@ -188,10 +188,10 @@ namespace customs_bll
         /// <summary>
         /// 判断是否已存在
         /// </summary>
-        public int Ifexist(string arg_financial_no)
+        public int Ifexist(string arg_g_name)
         {
             int Count = 0;
-            string sql = "select count(TableID) from  VIEW_PROUCEDUREHEAD where g_name = '" + (arg_financial_no ?? "").Replace("'", "''") + "'";
+            string sql = "select count(TableID) from  VIEW_PROUCEDUREHEAD where g_name = '" + (arg_g_name ?? "").Replace("'", "''") + "'";
             Count = int.Parse(Op.ReturnDataTable(sql).Rows[0][0].ToString());
             return Count;
         }
@@ -215,11 +215,11 @@ namespace customs_bll
         /// <summary>
         /// 还存在的余量
         /// </summary>
-        /// <param name="arg_csid">表ID</param>
+        /// <param name="arg_TableID">表ID</param>
         /// <returns>datatable</returns>
-        public DataTable Still_Amt(Int64 arg_csid)
+        public DataTable Still_Amt(Int64 arg_TableID)
         {
-            string sql = "select IsNull(sum(Upper_Bound),0) as TotalAmt from customs_Return_D where TableID =" + arg_csid.ToString() + " and Status=0";
+            string sql = "select IsNull(sum(Upper_Bound),0) as TotalAmt from customs_Return_D where TableID =" + arg_TableID.ToString() + " and Status=0";
             return Op.ReturnDataTable(sql);
         }
         #endregion
