@@ -211,8 +211,8 @@ namespace customs_bll
         {
             int rtn = 0;
             string strSql = "";
-            string arg_no = arg_set.Tables[0].Rows[0]["borrowno"] != DBNull.Value ? arg_set.Tables[0].Rows[0]["borrowno"].ToString() : "";
-            if (arg_no == "")
+            string borrowno = arg_set.Tables[0].Rows[0]["borrowno"] != DBNull.Value ? arg_set.Tables[0].Rows[0]["borrowno"].ToString() : "";
+            if (borrowno == "")
             {
                 arg_set.Tables[0].Rows[0]["borrowno"] = Op.GetBillNo("CustomsBorrow" );
             }

@@ -94,8 +94,8 @@ namespace customs_bll
             int result = 0;
             
             string str_sql = "";
-            string arg_locat =arg_set.Tables[0].Rows[0]["turnDoc"]!=DBNull.Value?arg_set.Tables[0].Rows[0]["turnDoc"].ToString():"";
-            if (arg_locat == "")
+            string str_turnDoc =arg_set.Tables[0].Rows[0]["turnDoc"]!=DBNull.Value?arg_set.Tables[0].Rows[0]["turnDoc"].ToString():"";
+            if (str_turnDoc == "")
             {
                 arg_set.Tables[0].Rows[0]["turnDoc"] = Op.GetBillNo("YJFC");
             }
