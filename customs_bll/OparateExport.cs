@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using GlobaVariable;
-using System.Web.Services.Description;
 namespace customs_bll
 {
     public class OparateExport
